@@ -275,7 +275,7 @@ namespace datalogic.datacapture
 			
 			// The postamble parameter id differs per reader family; any reader type not listed
 			// leaves param at the sentinel and the method returns false without writing.
-			reader_type = (datalogic.pdc.ReaderTypeProductionID)scannerSetup.GetCurrentReaderType();
+			reader_type = scannerSetup.GetCurrentReaderType();
 			
 			if(reader_type == datalogic.pdc.ReaderTypeProductionID.CCD_SE12000_SE10_READER_ID)
 				param = datalogic.pdc.BCD_Parameters.BCD_PARAM_POSTAMBLE_STRING;
@@ -301,7 +301,7 @@ namespace datalogic.datacapture
 			
 			// Same reader-type mapping as SetPostambleString; both lists have to be kept in step
 			// when a reader family is added.
-			reader_type = (datalogic.pdc.ReaderTypeProductionID)scannerSetup.GetCurrentReaderType();
+			reader_type = scannerSetup.GetCurrentReaderType();
 			
 			if(reader_type == datalogic.pdc.ReaderTypeProductionID.CCD_SE12000_SE10_READER_ID)
 				param = datalogic.pdc.BCD_Parameters.BCD_PARAM_PREAMBLE_STRING;
@@ -596,7 +596,7 @@ namespace datalogic.datacapture
 				listener = new datalogic.pdc.DLScannerListener(scanner_notify);
 				// The listener is added to any handlers already on the scanner instead of
 				// replacing them.
-				scanner.Listeners = (datalogic.pdc.DLScannerListener)System.Delegate.Combine(scanner.Listeners, listener);
+				scanner.Listeners += listener;
 			}
 		}//init
 
