@@ -17,9 +17,7 @@ namespace datalogic.datacapture
 		{
 			// The timeout is hidden from the grid by its parameter id because ScanTimeout already
 			// exposes it with a checked range.
-			int[] items = new int[]{
-									 (int)(datalogic.pdc.SCAN_Parameters.SCAN_PARAM_TIMEOUT)};
-			return items;
+			return new int[]{(int)datalogic.pdc.SCAN_Parameters.SCAN_PARAM_TIMEOUT};
 		}//getHiddenItems
 
 		/// <returns>string to read the scanner type</returns>

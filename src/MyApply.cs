@@ -30,13 +30,10 @@ namespace datalogic.datacapture
 				// entry does not stop the rest.
 				if (typeIsString)
 				{
-					// Built only as a diagnostic string and not used afterwards.
-					string test = "SetParameterStr id[" + id + "] value["+strValue+"]";
 					_scannerSetup.setParameterString(uint.Parse(id), strValue);
 				}
 				else
 				{
-					string test = "SetParameter: id[" + id + "] valuenum["+ valueNum + "]";
 					_scannerSetup.setParameter(uint.Parse(id), uint.Parse(valueNum));
 				}
 			}

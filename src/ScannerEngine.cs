@@ -117,10 +117,9 @@ namespace datalogic.datacapture
 			// The handler is copied to a local first so a subscriber removed between the null
 			// check and the call cannot cause a null invocation.
 			LaserEventHandler fire;
-			datalogic.pdc.DLScannerEvent etype = scannerEvent;
 
 			// see what is attached to our event types, and say you did so
-			switch (etype)
+			switch (scannerEvent)
 			{
 				// Each hardware event maps to exactly one public event; event values not listed
 				// here are ignored.
@@ -233,17 +232,14 @@ namespace datalogic.datacapture
 		
 		public datalogic.pdc.ReaderTypeProductionID GetCurrentReaderType()
 		{
-			datalogic.pdc.ReaderTypeProductionID returnValue;
 			// Unlike the Set/Get parameter methods this call is not wrapped, so exceptions reach
 			// the caller, and it does not call init first.
-			returnValue = scannerSetup.GetCurrentReaderType();
-			return returnValue;
+			return scannerSetup.GetCurrentReaderType();
 		}
 
 		//SETPARAMETERS shortcuts
 		public bool EnableKeyboarEmulation(bool enable)
 		{
-			bool returnValue = false;
 			uint keyemulation;
 
 			if (enable)
@@ -251,8 +247,7 @@ namespace datalogic.datacapture
 			else 
 				keyemulation = 0;
 			
-			returnValue = SetParameter(datalogic.pdc.SCAN_Parameters.SCAN_PARAM_KEYBOARD_EMULATION, keyemulation);
-			return returnValue;
+			return SetParameter(datalogic.pdc.SCAN_Parameters.SCAN_PARAM_KEYBOARD_EMULATION, keyemulation);
 		}
 
 		/// <summary>
@@ -261,9 +256,7 @@ namespace datalogic.datacapture
 		/// </summary>
 		public bool EnableKeyboardEmulation(bool enable)
 		{
-			bool returnValue = false;
-			returnValue = EnableKeyboarEmulation(enable);
-			return returnValue;
+			return EnableKeyboarEmulation(enable);
 		}
 
 		public bool SetPostambleString(System.String Postamble)
@@ -700,8 +693,7 @@ namespace datalogic.datacapture
 				setMethodMetaData.Invoke(o, new object[]{SCANNER_TYPE, null});	
 				
 				System.Reflection.MethodInfo setMethodGetMetaData = ObjType.GetMethod("GetConfigString");
-				string result = (string)setMethodGetMetaData.Invoke(o, null);
-				return result;
+				return (string)setMethodGetMetaData.Invoke(o, null);
 			}
 			return "";
 		} //initConfiguration
