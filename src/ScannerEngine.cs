@@ -650,9 +650,9 @@ namespace datalogic.datacapture
 				assemblyFile.Read(cfgBuffer, 0, len);
 				assemblyFile.Close();
 
-				Type a = Type.GetType("System.Reflection.Assembly");
+				Type assemblyType = Type.GetType("System.Reflection.Assembly");
 				byte[] ebytes = new byte[0]{};
-				System.Reflection.MethodInfo loadmethod = a.GetMethod("Load",new Type[1]{ebytes.GetType()});
+				System.Reflection.MethodInfo loadmethod = assemblyType.GetMethod("Load",new Type[1]{ebytes.GetType()});
 				loadedAssembly = (System.Reflection.Assembly)loadmethod.Invoke(null, new object[]{cfgBuffer});
 			}
 			if (loadedAssembly == null)
@@ -687,13 +687,13 @@ namespace datalogic.datacapture
 			{
 				object o = Activator.CreateInstance(ObjType);
 				
-                                System.Reflection.MethodInfo setMethodMetaData = ObjType.GetMethod("init");
+                                System.Reflection.MethodInfo setMethodInit = ObjType.GetMethod("init");
 				// init takes the scanner type and a second argument passed as null, and it must
 				// run before the configuration string is requested.
-				setMethodMetaData.Invoke(o, new object[]{SCANNER_TYPE, null});	
+				setMethodInit.Invoke(o, new object[]{SCANNER_TYPE, null});	
 				
-				System.Reflection.MethodInfo setMethodGetMetaData = ObjType.GetMethod("GetConfigString");
-				return (string)setMethodGetMetaData.Invoke(o, null);
+				System.Reflection.MethodInfo setMethodGetConfigString = ObjType.GetMethod("GetConfigString");
+				return (string)setMethodGetConfigString.Invoke(o, null);
 			}
 			return "";
 		} //initConfiguration
@@ -707,8 +707,8 @@ namespace datalogic.datacapture
 			{
 				o = Activator.CreateInstance(ObjType);
 				
-				System.Reflection.MethodInfo setMethodMetaData = ObjType.GetMethod("init");
-				setMethodMetaData.Invoke(o, new object[]{SCANNER_TYPE, null});	
+				System.Reflection.MethodInfo setMethodInit = ObjType.GetMethod("init");
+				setMethodInit.Invoke(o, new object[]{SCANNER_TYPE, null});	
 
 				System.Reflection.MethodInfo setMethodConfigString = ObjType.GetMethod("SetConfigString");
 				// The current configuration is pushed in before the editor is shown, so the user
