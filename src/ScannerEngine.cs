@@ -726,9 +726,7 @@ namespace datalogic.datacapture
 			setMethodShowConfig.Invoke(o, null);	
 			
 			System.Reflection.MethodInfo setMethodGetConfigString = ObjType.GetMethod("GetConfigString");
-			string result = (string)setMethodGetConfigString.Invoke(o, null);
-
-			return result;
+			return (string)setMethodGetConfigString.Invoke(o, null);
 		} //showPropertyEditor
 
 		static string getCallingMethod(int backLevel)
